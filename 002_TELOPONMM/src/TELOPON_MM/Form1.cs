@@ -6,6 +6,8 @@ using System.IO;
 
 namespace TELOPON
 {
+    using OBJECT_EDITOR;
+
     public class TeloponForm : Form
     {
         private DispIniFile initSetFile;

@@ -5,6 +5,7 @@ namespace OBJECT_EDITOR
     using System.Runtime.InteropServices;
     using System.Threading;
     using System.Windows.Forms;
+    using ObjectEditor = TELOPON.TeloponForm;
 
     static class Module1
     {
