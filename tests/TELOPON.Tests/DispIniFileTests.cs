@@ -79,6 +79,6 @@ public class DispIniFileTests : IDisposable
     {
         string found = TeloponForm.DefaultInifilePath;
         Assert.Equal(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "TELOPON.ini"), found);
-        Assert.Equal("OBJ", new DispIniFile(found).GetPrivateProfileString("ObjInfoFile", "ObjInfoFilePath"));
+        Assert.Equal("ObjData", new DispIniFile(found).GetPrivateProfileString("ObjInfoFile", "ObjInfoFilePath"));
     }
 }

@@ -186,10 +186,10 @@ namespace OBJECT_EDITOR
         public virtual void AddControl(Control.ControlCollection ctr)
         {
 
-            NonDisp();
-
             //スクロールエリアをフォームのコントロールに追加
             ctr.Add(scrollBase);
+
+            NonDisp();
 
             for (int i = 0; i < 16; i++)
             {

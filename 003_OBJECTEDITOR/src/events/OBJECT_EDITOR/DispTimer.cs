@@ -149,8 +149,11 @@ namespace OBJECT_EDITOR
                 Application.DoEvents();
                 Thread.Sleep(1);
 
-                //タイマ設定時間をファイルから取得した値に変更
-                lTimerEventID = timeSetEvent(iMoveTm, 0, Proc, 0, 0);
+                //タイマ設定時間をファイルから取得した値に変更（その間にTimerEndで止められていない場合）
+                if (lTimerEventID == uTimerID)
+                {
+                    lTimerEventID = timeSetEvent(iMoveTm, 0, Proc, 0, 0);
+                }
             }
         }
     }
