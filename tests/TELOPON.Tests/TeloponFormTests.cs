@@ -94,6 +94,17 @@ namespace TELOPON.Tests
             Assert.Equal(ScrollDispStat.ScrollEnd, scrollLine.GetDispStat());
         }
 
+        // オブジェクト1の表示が終わり次のオブジェクトに移るまで、スクロールを終えてタイマ処理を進める
+        private int TickUntilNextObject()
+        {
+            for (int i = 0; i < 60 && Get<int>(form, "objDispCnt") == 0; i++)
+            {
+                ScrollToEnd();
+                Tick();
+            }
+            return Get<int>(form, "objDispCnt");
+        }
+
         private static void Pump(int milliseconds)
         {
             var sw = Stopwatch.StartNew();
@@ -140,12 +151,7 @@ namespace TELOPON.Tests
             Assert.Equal(2, cm[0].dispNo);
 
             // 最後の画像の後は次のオブジェクト
-            for (int i = 0; i < 30 && Get<int>(form, "objDispCnt") == 0; i++)
-            {
-                ScrollToEnd();
-                Tick();
-            }
-            Assert.Equal(1, Get<int>(form, "objDispCnt"));
+            Assert.Equal(1, TickUntilNextObject());
             Tick();
             Assert.Equal(Color.FromArgb(0, 128, 0).ToArgb(), form.BackColor.ToArgb());
             Assert.Equal(ScrollDispStat.Scroll, scrollLine.GetDispStat());
@@ -163,12 +169,7 @@ namespace TELOPON.Tests
             ObjectIni(4).WritePrivateProfileString("DispSet", "BackColor", "1,2,3");
             StartBehindCheck(ini);
 
-            for (int i = 0; i < 60 && Get<int>(form, "objDispCnt") == 0; i++)
-            {
-                Tick();
-                ScrollToEnd();
-            }
-            Assert.Equal(3, Get<int>(form, "objDispCnt"));
+            Assert.Equal(3, TickUntilNextObject());
             Tick();
             Assert.Equal(Color.FromArgb(1, 2, 3).ToArgb(), form.BackColor.ToArgb());
         }

@@ -167,9 +167,10 @@ namespace OBJECT_EDITOR
             {
                 foreach (string line in lines)
                 {
-                    if (sectionName(line) != null)
+                    string name = sectionName(line);
+                    if (name != null)
                     {
-                        names.Append(sectionName(line)).Append('\0');
+                        names.Append(name).Append('\0');
                     }
                 }
             }
