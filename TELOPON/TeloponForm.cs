@@ -298,7 +298,7 @@ namespace TELOPON
             this.label2.TabIndex = 2;
             this.label2.Text = "TELOPON(R)";
             // 
-            // Form1
+            // TeloponForm
             // 
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 12F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
