@@ -188,9 +188,9 @@ namespace TELOPON
             if (scrollLine.GetDispStat() != ScrollDispStat.Scroll)
             {
 
-                bool dummy = false;
+                bool objEnd = false;
 
-                if (dispCMChangeInfo[objDispCnt].DispImageChange(ref dummy) && dispCMChangeInfo[objDispCnt].GetDispSet() && dispCMChangeInfo[objDispCnt].GetTimeSet())
+                if (dispCMChangeInfo[objDispCnt].DispImageChange(ref objEnd) && dispCMChangeInfo[objDispCnt].GetDispSet() && dispCMChangeInfo[objDispCnt].GetTimeSet())
                 {
                     string colstr = dispCMChangeInfo[objDispCnt].GetBackColor();
                     string[] strarry = colstr.Split(',');
@@ -199,7 +199,7 @@ namespace TELOPON
                 }
 
                 // タイマ処理完了で次のIDを処理する。
-                if (dummy == true)
+                if (objEnd == true)
                 {
                     objDispCnt = (objDispCnt + 1 < 8) ? (objDispCnt + 1) : 0;
 

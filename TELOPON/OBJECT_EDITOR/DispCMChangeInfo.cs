@@ -145,11 +145,11 @@ namespace OBJECT_EDITOR
 
         public bool GetTimeSet()
         {
-            bool endFlag = false;
+            bool timeFlag = false;
 
             if (objInfoFile.GetPrivateProfileInt("TimeSet", "TimeSet") == 1)
             {
-                endFlag = true;
+                timeFlag = true;
             }
             else
             {
@@ -165,10 +165,10 @@ namespace OBJECT_EDITOR
 
                 if (st < dt && dt < end)
                 {
-                    endFlag = true;
+                    timeFlag = true;
                 }
             }
-            return endFlag;
+            return timeFlag;
         }
     }
 }

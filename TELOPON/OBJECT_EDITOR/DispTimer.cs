@@ -5,7 +5,7 @@ namespace OBJECT_EDITOR
     using System.Runtime.InteropServices;
     using System.Threading;
     using System.Windows.Forms;
-    using ObjectEditor = TELOPON.TeloponForm;
+    using TELOPON;
 
     static class Module1
     {
@@ -60,7 +60,7 @@ namespace OBJECT_EDITOR
         public static Stopwatch sw;
 
         //タイマ処理を呼び出すフォーム
-        private static ObjectEditor ModuleForm;
+        private static TeloponForm ModuleForm;
 
 
         //タイマ開始メソッド
@@ -107,10 +107,10 @@ namespace OBJECT_EDITOR
         }
 
 
-        public static void SendModuleForm(Form AFrom, int moveTm)
+        public static void SendModuleForm(Form AForm, int moveTm)
         {
             //値を代入する
-            ModuleForm = (ObjectEditor)AFrom;
+            ModuleForm = (TeloponForm)AForm;
             iMoveTm = moveTm;
 
             sw = new Stopwatch();
