@@ -143,7 +143,7 @@ namespace TELOPON
             DispInit();
 
             Module1.SendModuleForm(this, scrollLine.GetTimer());
-            Module1.lTimerEventID = (System.IntPtr)(0);
+            Module1.lTimerEventID = IntPtr.Zero;
             Module1.TimerStart();
         }
 
@@ -153,11 +153,11 @@ namespace TELOPON
             get
             {
                 string appPath = AppPath;
-                string inifile = System.IO.Path.Combine(appPath, ("TELOPON.ini"));
+                string inifile = Path.Combine(appPath, "TELOPON.ini");
                 while (!File.Exists(inifile))
                 {
-                    appPath = System.IO.Path.GetDirectoryName(appPath);
-                    inifile = System.IO.Path.Combine(appPath, ("TELOPON.ini"));
+                    appPath = Path.GetDirectoryName(appPath);
+                    inifile = Path.Combine(appPath, "TELOPON.ini");
                 }
                 return inifile;
             }

@@ -139,8 +139,7 @@ namespace OBJECT_EDITOR
 
         public string GetBackColor()
         {
-            string backColor = objInfoFile.GetPrivateProfileString("DispSet", "BackColor");
-            return backColor;
+            return objInfoFile.GetPrivateProfileString("DispSet", "BackColor");
         }
 
         public bool GetTimeSet()

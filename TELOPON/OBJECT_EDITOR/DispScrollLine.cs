@@ -87,7 +87,7 @@ namespace OBJECT_EDITOR
             if (File.Exists(Path.Combine(folderName, tmpFile)))
             {
                 //スクロールメッセージ列ファイルを開く
-                sr = new StreamReader(Path.Combine(folderName, tmpFile), Encoding.GetEncoding(0x3a4));
+                sr = new StreamReader(Path.Combine(folderName, tmpFile), Encoding.GetEncoding(932));
 
                 //エラー発生時の例外処理
                 try

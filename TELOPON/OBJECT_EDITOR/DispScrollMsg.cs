@@ -109,16 +109,11 @@ namespace OBJECT_EDITOR
         //背景色取得メソッド
         public void setMsgBackColor(string msgBackColor)
         {
-            string[] tmp;
-
             //common.iniから取得したリッチテキストボックスの背景色設定値を"R,G,B"の形で格納する
             richTextBackColor = msgBackColor.Split(new char[] { ',' });
 
-            //common.iniから取得したリッチテキストボックスの背景色設定値を"R,G,B"の形で格納する
-            tmp = msgBackColor.Split(new char[] { ',' });
-
             //スクロールエリアの背景色を取得した値で初期化
-            scrollBase.BackColor = Color.FromArgb(int.Parse(tmp[0]), int.Parse(tmp[1]), int.Parse(tmp[2]));
+            scrollBase.BackColor = Color.FromArgb(int.Parse(richTextBackColor[0]), int.Parse(richTextBackColor[1]), int.Parse(richTextBackColor[2]));
         }
 
         //スクロールメッセージデータ格納メソッド
@@ -162,7 +157,7 @@ namespace OBJECT_EDITOR
                 //横幅、高さを自動調整する
                 using (var g = richText[i].CreateGraphics())
                 {
-                    var proposedSize = new Size((int)int.MaxValue, (int)int.MaxValue);
+                    var proposedSize = new Size(int.MaxValue, int.MaxValue);
                     var flags = TextFormatFlags.NoPadding;
                     var preferredSize = TextRenderer.MeasureText(g, richText[i].Text, richText[i].Font, proposedSize, flags);
                     richText[i].Width = preferredSize.Width;
